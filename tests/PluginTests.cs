@@ -27,6 +27,7 @@ namespace Plugin.Tests
                 Assert.Contains("Ikpu: \"10202001001000000\", PackageCode: \"1507441\"", started);
                 Assert.Contains("[WARN] Start project:\"iiko-ixtano\"", started);
                 Assert.Contains("[WARN] Информация об устрйостве", started);
+                Assert.DoesNotContain(host.Config.MenuToken, started);
                 plugin.Dispose();
                 Assert.EndsWith("[INFO] Plugin stopped." + Environment.NewLine, host.IikoLog.ToString());
             }
@@ -57,10 +58,11 @@ namespace Plugin.Tests
                 host.Logger.Information("information");
                 host.Logger.Warning("warning");
                 host.Logger.Debug("debug");
-                host.Logger.Fatal("fatal");
+                host.Logger.Fatal(new InvalidOperationException("crash"), "fatal");
                 Assert.Equal(
                     new[] { "[ERROR] with exception", "System.InvalidOperationException: boom", "[ERROR] error",
-                        "[INFO] information", "[WARN] warning", "[WARN] debug", "[WARN] fatal" },
+                        "[INFO] information", "[WARN] warning", "[WARN] debug", "[ERROR] fatal",
+                        "System.InvalidOperationException: crash" },
                     host.IikoLog.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
@@ -134,6 +136,7 @@ namespace Plugin.Tests
                 var client = new MenuItemsClient(host.Config, host.Logger).RestClient;
                 Assert.False(client.SafeExecute<object>(new RestRequest("/api/v1/products"), host.Logger, 2, 0).IsSuccessful);
                 Assert.Equal(2, Retries(host));
+                Assert.False(client.SafeExecute<object>(new RestRequest("/api/v1/products"), null, 1, 0).IsSuccessful);
                 host.Start();
                 Assert.True(client.SafeExecute<object>(new RestRequest("/api/v1/products"), host.Logger, 2, 0).IsSuccessful);
                 Assert.Equal(2, Retries(host));

@@ -25,7 +25,7 @@ namespace Clients.Ixtano.Extensions
                     .ToDictionary(item => item.Name, item => item.Value);
 
                 var getParameters = request.Parameters?
-                    .Where(i => i.Type == ParameterType.HttpHeader)
+                    .Where(i => i.Type == ParameterType.HttpHeader && !string.Equals(i.Name, "Authorization", StringComparison.OrdinalIgnoreCase))
                     .ToDictionary(item => item.Name, item => item.Value);
 
                 var apiKeyParameters = request.Parameters?
@@ -144,7 +144,7 @@ namespace Clients.Ixtano.Extensions
                 .HandleResult<RestResponse<T>>(item => item.StatusCode == default || item.ErrorException != null)
                 .WaitAndRetry(retryCount, item => TimeSpan.FromSeconds(sleepSeconds), (restResponse, timeSpan, retryNumber, context) =>
                 {
-                    logger.Information(
+                    logger?.Information(
                         "Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} " +
                         "before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
                         restResponse.Result.StatusCode, timeSpan, retryNumber,
@@ -166,7 +166,7 @@ namespace Clients.Ixtano.Extensions
                 .HandleResult<RestResponse>(item => item.StatusCode == default)
                 .WaitAndRetry(retryCount, item => TimeSpan.FromSeconds(sleepSeconds), (restResponse, timeSpan, retryNumber, context) =>
                 {
-                    logger.Information(
+                    logger?.Information(
                         "Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} " +
                         "before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
                         restResponse.Result.StatusCode, timeSpan, retryNumber,

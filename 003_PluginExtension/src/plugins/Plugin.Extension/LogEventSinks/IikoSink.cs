@@ -18,9 +18,9 @@ namespace Plugin.Extension.LogEventSinks
         {
             string text = logEvent.RenderMessage(_formatProvider);
 
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
                 PluginContext.Log.Error(text, logEvent.Exception);
-            else if (logEvent.Level == LogEventLevel.Error)
+            else if (logEvent.Level >= LogEventLevel.Error)
                 PluginContext.Log.Error(text);
             else if (logEvent.Level == LogEventLevel.Information)
                 PluginContext.Log.Info(text);
