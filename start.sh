@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build --nologo -v q -clp:"ErrorsOnly;NoSummary" Backend.slnx
 data=stubs/IxtanoServices
-plugin=002_App/src/App/bin/Debug/net48
+plugin=src/IxtanoPlugin/bin/Debug/net48
 cp "${1:-$data/IxtanoConfig.xml}" $plugin/IxtanoConfig.xml
 mono $data/bin/Debug/net48/IxtanoServices.exe 5080 $data/products.json $data/organizations.json menu-token organization-token &
 server=$!
