@@ -29,28 +29,28 @@ namespace Clients.Ixtano.Clients
         {
             try
             {
-                var requestCategory = new RestRequest("/api/v1/products")
+                var requestProducts = new RestRequest("/api/v1/products")
                 {
                     Timeout = (int)TimeSpan.FromSeconds(30).TotalMilliseconds
                 };
-                var categoriesData = RestClient.CachedExecute<ProductsData>(
-                    requestCategory,
+                var productsData = RestClient.CachedExecute<ProductsData>(
+                    requestProducts,
                     Logger,
                     AppCache,
                     TimeSpan.FromDays(1),
                     $"{_menuUrl}-{_menuToken}");
 
-                var data = categoriesData?.Data;
+                var data = productsData?.Data;
                 if (data is null)
-                    throw new HttpRequestException(categoriesData.Content);
+                    throw new HttpRequestException(productsData.Content);
 
                 if (!data.Success)
                     return Enumerable.Empty<ProductDto>();
-                if (categoriesData.IsSuccessful)
+                if (productsData.IsSuccessful)
                 {
                     return new HashSet<ProductDto>(data.Products.Select(item => new ProductDto(item)));
                 }
-                throw new HttpRequestException(categoriesData.Content);
+                throw new HttpRequestException(productsData.Content);
             }
             catch (Exception e)
             {
