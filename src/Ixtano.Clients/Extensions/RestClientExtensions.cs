@@ -24,18 +24,18 @@ namespace Clients.Ixtano.Extensions
                     .Where(i => i.Type == ParameterType.GetOrPost)
                     .ToDictionary(item => item.Name, item => item.Value);
 
-                var getParameters = request.Parameters?
+                var headers = request.Parameters?
                     .Where(i => i.Type == ParameterType.HttpHeader && !string.Equals(i.Name, "Authorization", StringComparison.OrdinalIgnoreCase))
                     .ToDictionary(item => item.Name, item => item.Value);
 
-                var apiKeyParameters = request.Parameters?
+                var requestBody = request.Parameters?
                     .Where(i => i.Type == ParameterType.RequestBody)
                     .ToDictionary(item => item.Name, item => item.Value)
                     .FirstOrDefault().Value;
 
-                var requestResponse = new
+                var requestDetails = new
                 {
-                    urlSegment, queryStringParameters, getParameters, apiKeyParameters
+                    urlSegment, queryStringParameters, headers, requestBody
                 };
 
                 var requestResults = new
@@ -60,12 +60,12 @@ namespace Clients.Ixtano.Extensions
                             client.BuildUri(request).AbsolutePath);
                     else
                         logger?.Error(response.ErrorException, "{Method} {AbsolutePath} failed.\n{@Request}\n{@Response}",
-                            request.Method, client.BuildUri(request).AbsolutePath, requestResponse, requestResults);
+                            request.Method, client.BuildUri(request).AbsolutePath, requestDetails, requestResults);
                     return;
                 }
 
                 logger?.Information(response.ErrorException, "{Method} {AbsolutePath}\n{@Request}\n{@Response}", request.Method,
-                    client.BuildUri(request).AbsolutePath, requestResponse, requestResults);
+                    client.BuildUri(request).AbsolutePath, requestDetails, requestResults);
             }
             catch (Exception e)
             {
