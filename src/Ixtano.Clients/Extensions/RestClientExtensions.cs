@@ -91,9 +91,7 @@ namespace Clients.Ixtano.Extensions
             }
             catch (Exception e)
             {
-                var errorResponse = new RestResponse<T> {ErrorException = e, ErrorMessage = e.Message};
-                response = errorResponse;
-                return errorResponse;
+                return response = new RestResponse<T> {ErrorException = e, ErrorMessage = e.Message};
             }
             finally
             {
@@ -120,9 +118,7 @@ namespace Clients.Ixtano.Extensions
             }
             catch (Exception e)
             {
-                var errorResponse = new RestResponse {ErrorException = e, ErrorMessage = e.Message};
-                response = errorResponse;
-                return errorResponse;
+                return response = new RestResponse {ErrorException = e, ErrorMessage = e.Message};
             }
             finally
             {
