@@ -106,13 +106,13 @@ namespace Clients.Ixtano.Models
         public string Inn { get; set; }
 
         [JsonProperty("deleted_at")]
-        public DateTime? Deleted_at { get; set; }
+        public DateTime? DeletedAt { get; set; }
 
         [JsonProperty("created_at")]
-        public DateTime? Created_at { get; set; }
+        public DateTime? CreatedAt { get; set; }
 
         [JsonProperty("updated_at")]
-        public DateTime? Updated_at { get; set; }
+        public DateTime? UpdatedAt { get; set; }
 
         [JsonProperty("movedOrganizationId")]
         public object MovedOrganizationId { get; set; }
