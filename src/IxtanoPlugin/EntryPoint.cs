@@ -70,35 +70,35 @@ namespace Plugin {
                 .Enrich.WithProperty("SourceName", "plugin")
                 .Enrich.WithProperty("ReleaseVersion", "0.5.24")
                 .Enrich.WithProperty("ReleaseType", "dev")
-                .WriteTo.Sentry(item =>
+                .WriteTo.Sentry(options =>
                 {
-                    item.Dsn = "https://PUBLIC_KEY@sentry.example/49";
-                    item.SendDefaultPii = true;
-                    item.StackTraceMode = StackTraceMode.Enhanced;
-                    item.MaxBreadcrumbs = 300;
-                    item.Environment = "dev";
-                    item.Release = "0.5.24";
-                    item.MinimumBreadcrumbLevel = LogEventLevel.Information;
-                    item.MinimumEventLevel = LogEventLevel.Warning;
-                    item.DefaultTags.Add("ProjectName", "iiko-ixtano");
-                    item.DefaultTags.Add("SourceName", "plugin");
-                    item.DefaultTags.Add("ReleaseVersion", "0.5.24");
-                    item.DefaultTags.Add("ReleaseType", "dev");
-                    AddIikoTags(item);
+                    options.Dsn = "https://PUBLIC_KEY@sentry.example/49";
+                    options.SendDefaultPii = true;
+                    options.StackTraceMode = StackTraceMode.Enhanced;
+                    options.MaxBreadcrumbs = 300;
+                    options.Environment = "dev";
+                    options.Release = "0.5.24";
+                    options.MinimumBreadcrumbLevel = LogEventLevel.Information;
+                    options.MinimumEventLevel = LogEventLevel.Warning;
+                    options.DefaultTags.Add("ProjectName", "iiko-ixtano");
+                    options.DefaultTags.Add("SourceName", "plugin");
+                    options.DefaultTags.Add("ReleaseVersion", "0.5.24");
+                    options.DefaultTags.Add("ReleaseType", "dev");
+                    AddIikoTags(options);
                 })
                 .WriteTo.IikoSink()
                 .CreateLogger();
         }
 
-        private static void AddIikoTags(SentrySerilogOptions item) {
+        private static void AddIikoTags(SentrySerilogOptions options) {
             var hostAgentId = PluginContext.Operations.GetHostAgentId();
-            item.DefaultTags.Add("HostAgentId", hostAgentId.ToString());
+            options.DefaultTags.Add("HostAgentId", hostAgentId.ToString());
             var terminal = PluginContext.Operations.GetHostTerminal();
-            item.DefaultTags.Add("TerminalId", terminal.Id.ToString());
-            item.DefaultTags.Add("TerminalName", terminal.Name);
+            options.DefaultTags.Add("TerminalId", terminal.Id.ToString());
+            options.DefaultTags.Add("TerminalName", terminal.Name);
             var restaurant = PluginContext.Operations.GetHostRestaurant();
-            item.DefaultTags.Add("RestaurantName", restaurant.Name);
-            item.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
+            options.DefaultTags.Add("RestaurantName", restaurant.Name);
+            options.DefaultTags.Add("DepartmentCode", restaurant.DepartmentCode);
         }
 
         /// <summary>
